@@ -70,8 +70,12 @@ namespace ComBridge
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one. Anything bound to the old
-            // session is lost, and a later call needs ProgramLogin again.
+            // Aborts the previous channel, which may be faulted, and replaces it. Anything bound to
+            // the old session is lost, and a later call needs ProgramLogin again.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 

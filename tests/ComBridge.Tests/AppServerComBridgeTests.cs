@@ -65,14 +65,20 @@ namespace ComBridge.Tests
         }
 
         [Fact]
-        public void ProgramLogin_WhenTheServerDropsTheConnection_ReturnsZeroAndTheError()
+        public void ProgramLogin_WhenTheServerDropsTheConnection_ReturnsZeroAndTheError_AndSet_AppserverAgainClosesTheOldOne()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             AppServerComBridge other = new AppServerComBridge();
             other.Set_Appserver("localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port, Name);
+            Socket replaced = listener.AcceptSocket();
+            other.Set_Appserver("localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port, Name);
             listener.AcceptTcpClient().Close();
             listener.Stop();
+            replaced.ReceiveTimeout = 5000;
+            while (replaced.Receive(new byte[256]) > 0)
+            {
+            }
 
             Assert.Equal(0, other.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
             Assert.NotEmpty(error);
