@@ -13,7 +13,7 @@ namespace ComBridge
     [ComVisible(true)]
     public interface IAppServerBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string serviceName);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -44,8 +44,8 @@ namespace ComBridge
         private Object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_serviceName;
 
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver arguments and replays the last
@@ -55,7 +55,7 @@ namespace ComBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_serviceName);
 
             // A result of 1 from the service becomes a COMException carrying the server's text.
             // ProgramLogin turns a communication failure or timeout into a result of 0, so those
@@ -66,17 +66,17 @@ namespace ComBridge
             }
         }
          
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_serviceName = serviceName;
             // Aborts the previous channel, which may be faulted, and replaces it. Anything bound to
             // the old session is lost, and a later call needs ProgramLogin again.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(server, serviceName).Channel;
         }
 
         /// <summary>
