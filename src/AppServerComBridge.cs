@@ -536,11 +536,9 @@ namespace ComBridge
             try
             {
 
-                Object[] pDataOU = (Object[])pDataIN;
+                Object[] vaParam = (Object[])pDataIN;
 
-                int vnRet = com.GenerarRMT(pDataOU);
-
-                return vnRet;
+                return com.GenerarRMT(vaParam);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -566,9 +564,9 @@ namespace ComBridge
         {
             try
             {
-                object[] pDataOU = (Object[])pDataIN;
+                object[] vaParam = (Object[])pDataIN;
 
-                com.AsignaEmpresa(pDataOU);
+                com.AsignaEmpresa(vaParam);
             }
             catch (System.ServiceModel.FaultException e)
             {
