@@ -588,16 +588,15 @@ namespace ComBridge
         }
 
 	public int EjecutarSQL(object pDataIN, out Object pDataOUT, out string pStError) {
-            Object[] paramsDatatIN;
+            Object[] paramsDataIN;
 	    Object[] pDataOU;
 	    int vnRet;
 	    Object[] taDataIn;
 	    Object[] pDataOUTR;
 	    int vnRetVal;
-	    int vnRetFinal;
 	    try {
-                paramsDatatIN = (Object [])pDataIN;
-                vnRet = com.EjecutarSQL(paramsDatatIN, out pDataOU, out pStError);
+                paramsDataIN = (Object [])pDataIN;
+                vnRet = com.EjecutarSQL(paramsDataIN, out pDataOU, out pStError);
 
                 pDataOUT = pDataOU;
 
@@ -617,9 +616,7 @@ namespace ComBridge
 
                 pDataOUT = pDataOUTR;
 
-                vnRetFinal = vnRetVal;
-
-                return vnRetFinal;
+                return vnRetVal;
             }
             catch (System.TimeoutException) {
                 InicializaServer();
@@ -629,9 +626,7 @@ namespace ComBridge
 
                 pDataOUT = pDataOUTR;
 
-                vnRetFinal = vnRetVal;
-
-                return vnRetFinal;
+                return vnRetVal;
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + "  " + e.Message);
